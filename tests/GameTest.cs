@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using Xunit;
+
+// The engine's stand-in is static: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test plays the example's scenes in a game folder of its own.</summary>
+public abstract class GameTest : IDisposable {
+	protected readonly string folder = Directory.CreateTempSubdirectory("sandbox").FullName;
+
+	protected GameTest() {
+		Directory.CreateDirectory(Path.Combine(folder, "TexturePacks"));
+		Directory.SetCurrentDirectory(folder);
+	}
+
+	/// <summary>Starts the game with these lines as its input; returns what it printed.</summary>
+	protected static string Run(params string[] lines) {
+		TextReader input = Console.In;
+		TextWriter output = Console.Out;
+		StringWriter printed = new StringWriter();
+		Console.SetIn(new StringReader(string.Join("\n", lines)));
+		Console.SetOut(printed);
+		try {
+			Game.Run();
+		} finally {
+			Console.SetIn(input);
+			Console.SetOut(output);
+		}
+		return printed.ToString();
+	}
+
+	public void Dispose() {
+		Directory.SetCurrentDirectory(Path.GetTempPath());
+		Directory.Delete(folder, true);
+	}
+}
