@@ -105,7 +105,7 @@ public class OptionsMenu : MonoBehaviour {
 		graphicsArray[5] = "Ultra";
 
 		// If no width matches the screen, resolutionQuality keeps its previous value.
-		for(int i = 0; i <= 9; i++) {
+		for(int i = 0; i < resolutionsArray.Length; i += 2) {
 			if(Screen.width == resolutionsArray[i]) {
 				resolutionQuality = i;
 				break;

@@ -119,6 +119,7 @@ public class SettingsTransfer : MonoBehaviour
             Int32 index = 0;
             DirectoryInfo dir = new DirectoryInfo(Application.dataPath.Substring(0, Application.dataPath.Length - 17) + "TexturePacks/" + settings.texture_pack);
             FileInfo[] info = dir.GetFiles("*.png");
+            Array.Sort(info, (a, b) => String.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase));
             foreach (FileInfo f in info)
             {
                 if (index >= textures.Length)

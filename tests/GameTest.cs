@@ -30,6 +30,11 @@ public abstract class GameTest : IDisposable {
 		return printed.ToString();
 	}
 
+	/// <summary>The scene's first component of this type.</summary>
+	protected static T Find<T>() where T : UnityEngine.Object {
+		return (T)UnityEngine.Object.FindObjectsOfType(typeof(T))[0];
+	}
+
 	public void Dispose() {
 		Directory.SetCurrentDirectory(Path.GetTempPath());
 		Directory.Delete(folder, true);

@@ -14,7 +14,7 @@ public class MenuTests : GameTest {
 		File.WriteAllText("Options.ini", File.ReadAllText("Options.ini").Replace(":30,", ":45,"));
 
 		Run("", "MainMenu.goOptions");
-		Assert.Equal("45", ((OptionsMenu)Object.FindObjectsOfType(typeof(OptionsMenu))[0]).fpsLimit.text);
+		Assert.Equal("45", Find<OptionsMenu>().fpsLimit.text);
 	}
 
 	[Fact]
