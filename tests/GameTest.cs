@@ -19,7 +19,7 @@ public abstract class GameTest : IDisposable {
 		TextReader input = Console.In;
 		TextWriter output = Console.Out;
 		StringWriter printed = new StringWriter();
-		Console.SetIn(new StringReader(string.Join("\n", lines)));
+		Console.SetIn(new StringReader(string.Join("\n", lines) + "\n"));
 		Console.SetOut(printed);
 		try {
 			Game.Run();
