@@ -47,8 +47,11 @@ namespace UnityEngine {
 		public static float timeScale = 1;
 		public static float fixedDeltaTime = 0.02f;
 
-		/// <summary>A frame lasts one frame-rate step (60 a second when unset), scaled.</summary>
-		public static float deltaTime => timeScale / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
+		/// <summary>
+		/// A frame lasts one frame-rate step (60 a second when unset), scaled; rounded down, so that
+		/// timeScale / deltaTime gives the whole frame rate.
+		/// </summary>
+		public static float deltaTime => MathF.BitDecrement(timeScale / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60));
 	}
 
 	public static class Application {
