@@ -270,7 +270,7 @@ public static class Game {
 			case null:
 				return "null";
 			case Component c:
-				return c.gameObject.name;
+				return c.gameObject.name + " at " + c.transform.position;
 			case Object obj:
 				return obj.name;
 			case string s:
