@@ -160,13 +160,16 @@ public static class Game {
 		List<string> keys = new List<string>();
 		List<string> actions = new List<string>();
 		Dictionary<string, float> axes = new Dictionary<string, float>();
+		bool show = false;
 		foreach (string word in line.Split(' ', StringSplitOptions.RemoveEmptyEntries)) {
 			string[] pair = word.Split('=', 2);
 			if (pair[0].Contains('.')) {
 				actions.Add(word);
 			} else if (pair.Length == 2) {
 				axes[pair[0].Replace('_', ' ')] = float.Parse(pair[1], CultureInfo.InvariantCulture);
-			} else if (word != "show") {
+			} else if (word == "show") {
+				show = true;
+			} else {
 				keys.Add(word);
 			}
 		}
@@ -178,7 +181,7 @@ public static class Game {
 			return;
 		}
 		Engine.Frame();
-		if (line.Split(' ').Contains("show")) {
+		if (show) {
 			Show();
 		}
 	}

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using UnityEngine;
 using Xunit;
 
 // The engine's stand-in is static: one test at a time.
@@ -34,6 +37,12 @@ public abstract class GameTest : IDisposable {
 	protected static T Find<T>() where T : UnityEngine.Object {
 		return (T)UnityEngine.Object.FindObjectsOfType(typeof(T))[0];
 	}
+
+	/// <summary>The placed blocks' children, which hold their renderer, collider and bodies.</summary>
+	protected static GameObject[] Models() => Engine.objects.Where(g => g.name.EndsWith("_prefab(Clone)")).Select(g => g.transform.GetChild(0).gameObject).ToArray();
+
+	/// <summary>Each placed block as "position shape material turn".</summary>
+	protected static List<string> Blocks() => Models().Select(g => g.transform.position + " " + g.transform.parent.gameObject.name + " " + g.GetComponent<MeshRenderer>().sharedMaterial.name + " " + g.transform.eulerAngles.y).ToList();
 
 	public void Dispose() {
 		Directory.SetCurrentDirectory(Path.GetTempPath());

@@ -15,16 +15,12 @@ public class PhysicsTests : GameTest {
 		Run(all.Concat(lines).ToArray());
 	}
 
-	static GameObject[] Blocks() => Engine.objects.Where(g => g.name.EndsWith("_prefab(Clone)")).Select(g => g.transform.GetChild(0).gameObject).ToArray();
-
-	static List<string> Map() => Blocks().Select(g => g.transform.position + " " + g.transform.parent.gameObject.name + " " + g.GetComponent<MeshRenderer>().sharedMaterial.name + " " + g.transform.eulerAngles.y).ToList();
-
 	[Fact]
 	public void PhysicsButtonMakesBodiesWithMassAndJointsPerMaterial() {
 		Build("GameMenu.enablePhysics", "");
 		float[] mass = { 10, 10, 2, 12, 3, 1, 2, 1 };
 		float[] force = { 2500, 1500, 500, 4000, 200, 100, 300, float.PositiveInfinity };
-		GameObject[] blocks = Blocks();
+		GameObject[] blocks = Models();
 		Assert.Equal(8, blocks.Length);
 		for (int i = 0; i < 8; i++) {
 			Assert.Equal(mass[i], blocks[i].GetComponent<Rigidbody>().mass);
@@ -46,14 +42,14 @@ public class PhysicsTests : GameTest {
 		Run("");
 		File.WriteAllText("Options.ini", File.ReadAllText("Options.ini").Replace("\"experimental_physics\":false", "\"experimental_physics\":true"));
 		Build("GameMenu.enablePhysics", "");
-		Assert.All(Blocks(), b => Assert.Null(Assert.Single(b.GetComponents<FixedJoint>()).connectedBody));
+		Assert.All(Models(), b => Assert.Null(Assert.Single(b.GetComponents<FixedJoint>()).connectedBody));
 		Assert.Equal(2, Physics.defaultSolverIterations);
 	}
 
 	[Fact]
 	public void InPhysicsModeClicksThrowAndFEasesTimeIntoSlowMotionAndBack() {
 		Build("GameMenu.enablePhysics", "", "Mouse1", "Mouse0", "F");
-		Assert.Equal(8, Blocks().Length);
+		Assert.Equal(8, Models().Length);
 		Rigidbody ball = GameObject.FindGameObjectWithTag("ball").GetComponent<Rigidbody>();
 		Rigidbody bomb = Engine.objects.Single(g => g.name == "bomb(Clone)").GetComponent<Rigidbody>();
 		Vector3 forward = Find<Camera>().transform.forward;
@@ -68,16 +64,16 @@ public class PhysicsTests : GameTest {
 	[Fact]
 	public void MapFileSavesAndLoadsBackOnItsTerrain() {
 		Build("Instantiation.saveMap:map.txt");
-		List<string> built = Map();
+		List<string> built = Blocks();
 		string[] file = File.ReadAllLines("map.txt");
 		Assert.Equal(new[] { "0", "8", "0 0 0 0 90 0 0", "1 1 0 0 180 1 0" }, file.Take(4));
 		Assert.Equal("7 7 0 0 0 7 1", file[9]);
 		Build("Instantiation.clearMap");
-		Assert.Empty(Blocks());
+		Assert.Empty(Models());
 
 		File.WriteAllLines("map.txt", file.Skip(1).Prepend("1"));
 		Build("Instantiation.loadMap:map.txt", "");
-		Assert.Equal(built, Map());
+		Assert.Equal(built, Blocks());
 		Assert.Equal(1, Find<CreateTerrain>().localCopy);
 		Assert.Equal(new[] { false, true }, Find<CreateTerrain>().terrains.Select(t => t.activeSelf));
 
@@ -90,7 +86,7 @@ public class PhysicsTests : GameTest {
 	[Fact]
 	public void GameJoltMapSavesUnderItsNameAndLoadsBack() {
 		Build("Instantiation.saveGJMap:castle", "Instantiation.clearMap", "Instantiation.loadGJMap:castle");
-		Assert.Equal(8, Blocks().Length);
-		Assert.Equal("(7, 0, 0) shape_2_prefab(Clone) block_7_material 0", Map()[7]);
+		Assert.Equal(8, Models().Length);
+		Assert.Equal("(7, 0, 0) shape_2_prefab(Clone) block_7_material 0", Blocks()[7]);
 	}
 }

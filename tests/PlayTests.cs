@@ -14,10 +14,6 @@ public class PlayTests : GameTest {
 	// Holding Mouse1 at cell 0 and letting go with the camera moved to cell 2 fills cells 0 to 2.
 	static readonly string[] row = { "Mouse1", "Mouse1 Horizontal=7", "" };
 
-	static List<string> Blocks() {
-		return Engine.objects.Where(g => g.name.EndsWith("(Clone)")).Select(g => g.transform.position + " " + g.name + " " + g.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial.name + " " + g.transform.GetChild(0).eulerAngles.y).ToList();
-	}
-
 	static Transform Camera() => Find<Camera>().transform;
 
 	[Fact]
