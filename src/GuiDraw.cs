@@ -52,8 +52,10 @@ public class GuiDraw : MonoBehaviour {
 			getMaxCounter = GetComponent<Instantiation> ().maxCounter;
 
 			// Dividing by timeScale turns scaled delta back into real time, so the readout
-			// refreshes about once per real second.
-			updateFPS -= Time.deltaTime / Time.timeScale;
+			// refreshes about once per real second. A frame at timeScale 0 is skipped.
+			if (Time.timeScale > 0) {
+				updateFPS -= Time.deltaTime / Time.timeScale;
+			}
 			if (updateFPS < 0) {
 				updateFPS = 1;
 				// FPS is timeScale/deltaTime, for example 1/0.02 gives 50.
@@ -68,7 +70,7 @@ public class GuiDraw : MonoBehaviour {
 				GUI.Label (new Rect (10, 5, 250, 20), "Number of blocks: " + getCounter + " / " + getMaxCounter);
 			}
 			if (showFPS) {
-				// When timeScale is 0 the division above is skipped, so 0 is printed directly.
+				// When timeScale is 0 there is no frame rate to divide out, so 0 is printed directly.
 				if (Time.timeScale > 0) {
 					GUI.Label (new Rect (10, 20, 250, 30), "Frames per second: " + fpsCounter);
 				} else {

@@ -220,8 +220,8 @@ public class Instantiation : MonoBehaviour {
 							RaycastHit hitMarker2;
 							Physics.Raycast (ray2, out hitMarker2);
 							// Only a block within one unit below the ray origin counts as being in
-							// this cell.
-							if (hitMarker2.distance < 1) {
+							// this cell; with nothing below, the hit stays empty.
+							if (hitMarker2.transform != null && hitMarker2.distance < 1) {
 								for (int i = 0; i < maxCounter; i++) {
 									// Linear scan maps the hit collider back to its slot; the
 									// break stops after the single match.
@@ -234,7 +234,7 @@ public class Instantiation : MonoBehaviour {
 										undo_array [undo_index, index, 3] = (int)block_array [i].transform.position.x;
 										undo_array [undo_index, index, 4] = (int)block_array [i].transform.position.y;
 										undo_array [undo_index, index, 5] = (int)block_array [i].transform.position.z;
-										undo_array [undo_index, index, 6] = (int)block_array [i].transform.GetChild (0).transform.eulerAngles.y;
+										undo_array [undo_index, index, 6] = Mathf.RoundToInt (block_array [i].transform.GetChild (0).transform.eulerAngles.y);
 										undo_array [undo_index, index, 7] = material_array [i];
 										Destroy (block_array [i]);
 										block_array [i] = null;
@@ -574,12 +574,12 @@ public class Instantiation : MonoBehaviour {
 			for(int i = 0; i < loadSave.Length;i++){
 				temper += loadSave[i] + "n";
 			}
-			// The result is not checked; the map is marked saved right away.
+			// The map counts as saved once the data store says the value is stored.
 			DataStore.Set(name, temper, true, (bool success) => {
+				mapChangesSaved = success;
 			});
 			
 			Marker.transform.GetChild (0).GetComponent<Renderer> ().enabled = true;
-			mapChangesSaved = true;
 		}
 	}
 	

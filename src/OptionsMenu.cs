@@ -194,10 +194,10 @@ public class OptionsMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A limit under 10 is raised to 10. int.Parse throws on empty or non-numeric text.
+	/// A limit under 10, empty or not a number, is raised to 10.
 	/// </summary>
 	public void minFPS() {
-		if(int.Parse(fpsLimit.text) < 10) {
+		if(!int.TryParse(fpsLimit.text, out int fps) || fps < 10) {
 			fpsLimit.text = "10";
 		}
 	}
@@ -211,7 +211,10 @@ public class OptionsMenu : MonoBehaviour {
 		Screen.SetResolution (resolutionsArray[resolutionQuality], resolutionsArray[resolutionQuality+1], resolutionFullscreen);
 		QualitySettings.SetQualityLevel (graphicsQuality);
 		SettingsTransfer.GetComponent<SettingsTransfer> ().settings.frames_per_second =  int.Parse(fpsLimit.text);
-		SettingsTransfer.GetComponent<SettingsTransfer> ().settings.block_limit =  int.Parse(blockLimit.text);
+		// An empty or non-numeric block limit keeps the stored one.
+		if (int.TryParse(blockLimit.text, out int blocks)) {
+			SettingsTransfer.GetComponent<SettingsTransfer> ().settings.block_limit =  blocks;
+		}
 		SettingsTransfer.GetComponent<SettingsTransfer> ().settings.physics_quality = (int)physicsQuality.value;
 		SettingsTransfer.GetComponent<SettingsTransfer> ().settings.music_volume =  musicVolume.value;
 		SettingsTransfer.GetComponent<SettingsTransfer> ().settings.sfx_volume =  sfxVolume.value;

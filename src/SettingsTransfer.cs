@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 [Serializable]
@@ -95,9 +96,9 @@ public class SettingsTransfer : MonoBehaviour
     public void WriteSettings()
     {
         String json = JsonUtility.ToJson(settings);
-        // Splitting at commas and re-adding them, except on the last piece, puts one field on each
-        // line.
-        String[] sections = json.Split(Convert.ToChar(","));
+        // Splitting at the commas before each field name and re-adding them, except on the last
+        // piece, puts one field on each line; a comma inside a value stays on its line.
+        String[] sections = Regex.Split(json, ",(?=\"\\w+\":)");
         for (Int32 i = 0; i < sections.Length - 1; i++)
         {
             sections[i] += ",";
@@ -107,7 +108,8 @@ public class SettingsTransfer : MonoBehaviour
 
     public void ReloadTextures()
     {
-        if (settings.texture_pack.Equals("Default"))
+        // A pack whose folder is gone falls back to the built-in textures.
+        if (settings.texture_pack.Equals("Default") || !Directory.Exists(Application.dataPath.Substring(0, Application.dataPath.Length - 17) + "TexturePacks/" + settings.texture_pack))
         {
             textures = defaultTextures;
         }

@@ -69,6 +69,10 @@ public class PlayTests : GameTest {
 	public void LeftDragRemovesTheBlocksInTheBox() {
 		Play(row.Concat(new[] { "Mouse0", "Mouse0 Horizontal=-4", "" }).ToArray());
 		Assert.Equal(new[] { "(0, 0, 0) shape_1_prefab(Clone) brick_material 0" }, Blocks());
+		// On the small terrain the box from cell 0 to cell 12 holds cells with nothing below them.
+		File.WriteAllLines("edge.txt", new[] { "1", "2", "0 0 0 0 0 0 0", "1 12 0 0 0 0 0" });
+		Play("Instantiation.loadMap:edge.txt", "Mouse0", "Mouse0 Horizontal=40", "");
+		Assert.Empty(Blocks());
 	}
 
 	[Fact]

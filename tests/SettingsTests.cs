@@ -25,6 +25,9 @@ public class SettingsTests : GameTest {
 			Png("TexturePacks/Stone/" + (char)('a' + i) + ".png", 20 + i);
 		}
 		Assert.Equal(Enumerable.Range(20, 13), BlockTextures(1).Select(t => t.width));
+		Directory.Delete("TexturePacks/Stone", true);
+		Run("", "MainMenu.goPlay", "");
+		Assert.Equal("default_3", Find<Instantiation>().materialToSpawnArray[3].GetTexture("_MainTex").name);
 		Assert.Equal("default_3", BlockTextures(0)[3].name);
 	}
 
