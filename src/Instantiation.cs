@@ -218,10 +218,9 @@ public class Instantiation : MonoBehaviour {
 							}
 							Ray ray2 = new Ray (new Vector3 (counterX, (counterY + 1f), counterZ), -Vector3.up);
 							RaycastHit hitMarker2;
-							Physics.Raycast (ray2, out hitMarker2);
 							// Only a block within one unit below the ray origin counts as being in
-							// this cell; with nothing below, the hit stays empty.
-							if (hitMarker2.transform != null && hitMarker2.distance < 1) {
+							// this cell.
+							if (Physics.Raycast (ray2, out hitMarker2) && hitMarker2.distance < 1) {
 								for (int i = 0; i < maxCounter; i++) {
 									// Linear scan maps the hit collider back to its slot; the
 									// break stops after the single match.
