@@ -45,7 +45,7 @@ public class GuiDraw : MonoBehaviour {
 	}
 
 	private void Update() {
-		if (!pause.GetComponent<GameMenu>().isPaused) {
+		if (!pause.isPaused) {
 			getCounter = GetComponent<Instantiation> ().get_count;
 			getSelected = GetComponent<Instantiation> ().materialToSpawnSelected;
 			previewSelected = GetComponent<Instantiation> ().objectToSpawnSelected;
@@ -65,7 +65,7 @@ public class GuiDraw : MonoBehaviour {
 	}
 
 	private void OnGUI() {
-		if (!pause.GetComponent<GameMenu>().isPaused) {
+		if (!pause.isPaused) {
 			if (showBlock) {
 				GUI.Label (new Rect (10, 5, 250, 20), "Number of blocks: " + getCounter + " / " + getMaxCounter);
 			}
@@ -81,15 +81,15 @@ public class GuiDraw : MonoBehaviour {
 				for (int i = 0; i < previewTexHolder.Length; i++) {
 					// Icons are 48 px on a 58 px stride, centred on the screen middle. For 5 icons
 					// the offsets run from -2.5 to 1.5 steps.
-					GUI.DrawTexture (new Rect (27, Screen.height / 2 + 5 + 58 * (-Mathf.Floor ((float)previewTexHolder.Length) / 2 + i), 48, 48), previewTexHolder [i], ScaleMode.ScaleToFit, true, 0);
+					GUI.DrawTexture (new Rect (27, Screen.height / 2 + 5 + 58 * (-Mathf.Floor (previewTexHolder.Length) / 2 + i), 48, 48), previewTexHolder [i], ScaleMode.ScaleToFit, true, 0);
 				}
 				// The selection frame is drawn over the icon at the selected index, using the same
 				// layout formula.
-				GUI.DrawTexture (new Rect (27, Screen.height / 2 + 5 + 58 * (-Mathf.Floor ((float)previewTexHolder.Length) / 2 + previewSelected), 48, 48), selectedTex, ScaleMode.ScaleToFit, true, 0);
+				GUI.DrawTexture (new Rect (27, Screen.height / 2 + 5 + 58 * (-Mathf.Floor (previewTexHolder.Length) / 2 + previewSelected), 48, 48), selectedTex, ScaleMode.ScaleToFit, true, 0);
 				for (int i = 0; i < texHolder.Length; i++) {
-					GUI.DrawTexture (new Rect (Screen.width / 2 + 5 + 58 * (-Mathf.Floor ((float)texHolder.Length) / 2 + i), Screen.height - 75, 48, 48), texHolder [i],ScaleMode.ScaleToFit,true,0);
+					GUI.DrawTexture (new Rect (Screen.width / 2 + 5 + 58 * (-Mathf.Floor (texHolder.Length) / 2 + i), Screen.height - 75, 48, 48), texHolder [i],ScaleMode.ScaleToFit,true,0);
 				}
-				GUI.DrawTexture (new Rect (Screen.width / 2 + 5 + 58 * (-Mathf.Floor ((float)texHolder.Length) / 2 + getSelected), Screen.height - 75, 48, 48), selectedTex, ScaleMode.ScaleToFit, true, 0);
+				GUI.DrawTexture (new Rect (Screen.width / 2 + 5 + 58 * (-Mathf.Floor (texHolder.Length) / 2 + getSelected), Screen.height - 75, 48, 48), selectedTex, ScaleMode.ScaleToFit, true, 0);
 			}
 		}
 	}

@@ -343,16 +343,16 @@ public class Instantiation : MonoBehaviour {
 		} else {
 			if (Input.GetMouseButtonDown (1)&&!getPaused) {
 				// The ball gets a forward impulse of 2000, and the bomb below gets 500.
-				GameObject throwObj = Instantiate (ObjectThrow, camPos, Quaternion.identity) as GameObject;
+				GameObject throwObj = Instantiate (ObjectThrow, camPos, Quaternion.identity);
 				throwObj.GetComponent<Rigidbody> ().AddForce (transform.forward * 2000, ForceMode.Impulse);
 			}
 			if (Input.GetMouseButtonDown (0)&&!getPaused) {
-				GameObject throwObj = Instantiate (bombThrow, camPos, Quaternion.identity) as GameObject;
+				GameObject throwObj = Instantiate (bombThrow, camPos, Quaternion.identity);
 				throwObj.GetComponent<Rigidbody> ().AddForce (transform.forward * 500, ForceMode.Impulse);
 			}
 			
 			
-			getPaused = pause.GetComponent<GameMenu>().isPaused;
+			getPaused = pause.isPaused;
 			if(!getPaused){
 			if(Input.GetKeyDown(KeyCode.F)){
 				slowMotion = !slowMotion;
@@ -387,7 +387,7 @@ public class Instantiation : MonoBehaviour {
 			
 			
 		}
-		getPaused = pause.GetComponent<GameMenu>().isPaused;
+		getPaused = pause.isPaused;
 	}
 	/// <summary>
 	/// Turns the built map into physics bodies. Colliders and rigidbodies are added first, then

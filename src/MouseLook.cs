@@ -22,7 +22,7 @@ public class MouseLook : MonoBehaviour {
 	}
 
 	private void Update() {
-		if (!pause.GetComponent<GameMenu>().isPaused) {
+		if (!pause.isPaused) {
 			// Yaw builds on the current angle. Pitch is kept in rotationY and clamped to ±85 so
 			// the view cannot flip over.
 			float rotationX = transform.localEulerAngles.y + Input.GetAxis ("Mouse X") * sensitivity;
