@@ -79,7 +79,6 @@ public class Instantiation : MonoBehaviour {
 		camPos = transform.position;
 		RaycastHit hit;
 		Ray ray = Camera.main.ViewportPointToRay (new Vector3(0.5f,0.5f,0));
-		Physics.Raycast(ray,out hit,250);
 		if (Physics.Raycast(ray,out hit,250)) {
 			
 			// Hits below y = -25 are ignored, and the marker is parked at the origin.
@@ -584,8 +583,7 @@ public class Instantiation : MonoBehaviour {
 	
 	public void clearMap(){
 		Marker.transform.GetChild (0).GetComponent<Renderer> ().enabled = true;
-		// 15 is the size of the undo ring.
-		for (int counter = 0; counter < 15; counter++) {
+		for (int counter = 0; counter < undo_counter.Length; counter++) {
 			undo_counter[counter] = 0;
 		}
 		slowMotion = false;

@@ -7,7 +7,6 @@ public class MouseLook : MonoBehaviour {
 	public Single maximumX = 360F;
 	public Single minimumY = -85F;
 	public Single maximumY = 85F;
-	private Boolean getPaused;
 	private Single rotationY;
 	public GameMenu pause;
 	public GameObject SettingsTransfer;

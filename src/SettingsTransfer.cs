@@ -81,10 +81,8 @@ public class SettingsTransfer : MonoBehaviour
                 settings = JsonUtility.FromJson<SettingsClass>(json);
             }
 
-            Int32 x = Screen.width;
-            Int32 y = Screen.height;
             // Windows smaller than 1024x628 are forced to that size in windowed mode.
-            if (x < 1024 || y < 628)
+            if (Screen.width < 1024 || Screen.height < 628)
             {
                 Screen.SetResolution(1024, 628, false);
             }
