@@ -24,7 +24,7 @@ public class Instantiation : MonoBehaviour {
 	private int[] shape_array;
 	public int empty_spot = 0;
 	public int get_count;
-	private int test_counter = 0;
+	private int drag_count = 0;
 	public float joint_distance = 0.55f;
 	
 	/// <summary>
@@ -121,17 +121,17 @@ public class Instantiation : MonoBehaviour {
 				genEnd = genEnd + new Vector3 (0f, 0f, Mathf.Max (hitPosStart.z, hitPosEnd.z));
 				
 				for (float counterX = Mathf.Round (genStart.x); counterX <= Mathf.Round (genEnd.x); counterX++) {
-				// test_counter caps one drag at 500 blocks, the size of undo_array's entry
+				// drag_count caps one drag at 500 blocks, the size of undo_array's entry
 				// dimension, so a larger box stops early instead of overflowing the history.
-				if(test_counter >= 500){
+				if(drag_count >= 500){
 					break;
 				}
 				for (float counterZ = Mathf.Round (genStart.z); counterZ <= Mathf.Round (genEnd.z); counterZ++) {
-					if(test_counter >= 500){
+					if(drag_count >= 500){
 						break;
 					}
 					for (float counterY = Mathf.Floor (genStart.y); counterY <= Mathf.Floor (genEnd.y); counterY++) {
-							if(test_counter >= 500){
+							if(drag_count >= 500){
 							break;
 							}
 							// A downward ray of length 1 from one unit above the cell; a cell
@@ -159,17 +159,17 @@ public class Instantiation : MonoBehaviour {
 									undo_array [undo_index, index, 1] = empty_spot;
 									index++;
 									get_count++;
-									test_counter++;
+									drag_count++;
 
 								}
 							}
 						}
 					}
 				}
-				if(test_counter>0){
+				if(drag_count>0){
 					mapChangesSaved = false;
 				}
-				test_counter = 0;
+				drag_count = 0;
 				// Close this undo step and advance the ring; after slot 14 it wraps to 0 and
 				// overwrites the oldest step.
 				undo_counter[undo_index] = index;		
@@ -204,15 +204,15 @@ public class Instantiation : MonoBehaviour {
 				// Reset before filling, so an undo of this step never replays stale entries.
 				undo_counter[undo_index] = 0;
 				for (float counterX = Mathf.Round (genStart.x); counterX <= Mathf.Round (genEnd.x); counterX++) {
-					if(test_counter >= 500){
+					if(drag_count >= 500){
 						break;
 					}
 					for (float counterZ = Mathf.Round (genStart.z); counterZ <= Mathf.Round (genEnd.z); counterZ++) {
-						if(test_counter >= 500){
+						if(drag_count >= 500){
 							break;
 						}
 						for (float counterY = Mathf.Floor (genStart.y); counterY <= Mathf.Floor (genEnd.y); counterY++) {
-							if(test_counter >= 500){
+							if(drag_count >= 500){
 								break;
 							}
 							Ray ray2 = new Ray (new Vector3 (counterX, (counterY + 1f), counterZ), -Vector3.up);
@@ -239,7 +239,7 @@ public class Instantiation : MonoBehaviour {
 										index++;
 										get_count--;
 										
-										test_counter++;
+										drag_count++;
 										break;
 									}
 								}
@@ -247,10 +247,10 @@ public class Instantiation : MonoBehaviour {
 						}
 					}
 				}
-				if(test_counter>0){
+				if(drag_count>0){
 					mapChangesSaved = false;
 				}
-				test_counter = 0;
+				drag_count = 0;
 				undo_counter[undo_index] = index;
 				index = 0;
 				if(undo_index==(undo_counter.Length-1)){
@@ -568,12 +568,12 @@ public class Instantiation : MonoBehaviour {
 			
 			loadSave [0] = "" + GetComponent<CreateTerrain> ().localCopy;
 			loadSave [1] = "" + (counter3 - 2);
-			string temper = "";
+			string mapText = "";
 			for(int i = 0; i < loadSave.Length;i++){
-				temper += loadSave[i] + "n";
+				mapText += loadSave[i] + "n";
 			}
 			// The map counts as saved once the data store says the value is stored.
-			DataStore.Set(name, temper, true, (bool success) => {
+			DataStore.Set(name, mapText, true, (bool success) => {
 				mapChangesSaved = success;
 			});
 			
@@ -654,16 +654,16 @@ public class Instantiation : MonoBehaviour {
 	void setJoint(int i, RaycastHit hit){
 		FixedJoint fixedJoint = block_array [i].transform.GetChild (0).gameObject.AddComponent<FixedJoint> ();
 		fixedJoint.connectedBody = hit.rigidbody;
-		setTorque (i, fixedJoint);
+		setBreakForce (i, fixedJoint);
 	}
 	
 	void setJointStatic(int i){
 		// No connectedBody means the joint anchors the block to the world.
 		FixedJoint fixedJoint = block_array [i].transform.GetChild (0).gameObject.AddComponent<FixedJoint> ();
-		setTorque (i, fixedJoint);
+		setBreakForce (i, fixedJoint);
 	}
 	
-	void setTorque(int i, FixedJoint joint){
+	void setBreakForce(int i, FixedJoint joint){
 		// Break force and torque are equal per material. An unlisted material keeps Unity's
 		// infinite defaults, so its joints never break.
 		switch (block_array [i].transform.GetChild (0).GetComponent<MeshRenderer> ().material.name) {
